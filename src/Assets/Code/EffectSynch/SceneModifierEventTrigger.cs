@@ -1,0 +1,8 @@
+namespace Assets.Code.EffectSynch
+{
+    enum SceneModifierEventTrigger
+    {
+        OnAudioBeat,
+        OnAudioOnset
+    }
+}

@@ -1,0 +1,11 @@
+namespace Assets.Code.EffectSynch
+{
+    enum SceneModifierType
+    {
+        ChangeExposure,
+        ChangeChromaticAberrationStrength,
+        ChangeBloomIntensity,
+        ChangeBloomScatter,
+        DirectionalGlitchIntensity
+    }
+}
