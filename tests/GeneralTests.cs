@@ -16,11 +16,10 @@ namespace Tests
             StandInEngine.AddComponent<MoveToPosition>(mover, ("_target", new Vector3(10, 0, 0)));
             mover.SetActive(true);
 
+            // A quarter second's Lerp at speed 2 goes half way, to 5; the SmoothDamp from there reaches 6.32.
             Run(0.25f);
-            float firstStep = mover.transform.position.x;
-            Run(0.25f);
-            Assert.InRange(firstStep, 1, mover.transform.position.x - 0.01f);
-            Run(4.5f);
+            Assert.Equal(6.32f, mover.transform.position.x, 2);
+            Run(4.75f);
             Assert.Equal(10, mover.transform.position.x, 1);
         }
 
