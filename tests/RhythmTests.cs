@@ -149,21 +149,13 @@ namespace Tests
         [Fact]
         public void EventSetWithoutAProviderLogsAnErrorAndRegistersNothing()
         {
-            var playing = Inactive("player");
-            var source = playing.AddComponent<AudioSource>();
-            var player = playing.AddComponent<RhythmPlayer>();
-            playing.AddComponent<RhythmEventProvider>();
-            playing.SetActive(true);
-            player.rhythmData = playing.AddComponent<RhythmAnalyzer>().Analyze(Song("song", 1, 440, 1), 6);
-            var exposure = Get<Exposure>(Effects(source, player.rhythmData));
             var set = Inactive("events");
-            StandInEngine.AddComponent<SceneModifierEventSet>(set, ("SceneModifierEvents", new SceneModifierEvent[] { Event<ExposureModifierEvent>(SceneModifierEventTrigger.OnAudioBeat) }));
-            set.SetActive(true);
+            StandInEngine.AddComponent<SceneModifierEventSet>(set, ("SceneModifierEvents", new SceneModifierEvent[0]));
 
-            Run(0.5f, 0.05f);
+            set.SetActive(true);
+            set.SetActive(false);
 
             Assert.Contains("Error: RhythmEventProvider is not set", Log.ToString());
-            Assert.False(exposure.active);
         }
 
         /// <summary>

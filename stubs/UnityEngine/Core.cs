@@ -214,11 +214,18 @@ namespace UnityEngine
     public static class StandInEngine
     {
         /// <summary>
-        /// Adds a component to a GameObject and sets its serialized fields by name, as the scene loader does.
+        /// Adds a component to a GameObject and sets its serialized fields, as the scene loader does.
         /// </summary>
         public static T AddComponent<T>(GameObject gameObject, params (string field, object value)[] fields) where T : Component, new()
         {
-            var component = gameObject.AddComponent<T>();
+            return SetFields(gameObject.AddComponent<T>(), fields);
+        }
+
+        /// <summary>
+        /// Sets serialized fields by name, as the scene loader does.
+        /// </summary>
+        public static T SetFields<T>(T component, params (string field, object value)[] fields) where T : Component
+        {
             foreach (var (field, value) in fields)
             {
                 typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);

@@ -19,6 +19,8 @@ namespace UnityEngine
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 
+        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
+
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 
         /// <summary>
@@ -82,6 +84,8 @@ namespace UnityEngine
     public record struct Color(float r, float g, float b, float a)
     {
         public static Color clear => new Color(0, 0, 0, 0);
+
+        public override string ToString() => $"RGBA({r:0.000}, {g:0.000}, {b:0.000}, {a:0.000})";
 
         public static Color Lerp(Color a, Color b, float t)
         {
