@@ -47,14 +47,6 @@ namespace UnityEngine
                 }
                 GameObject._scene.Remove(gameObject);
             }
-            else if (obj is Component component)
-            {
-                if (component is MonoBehaviour behaviour && component.gameObject.activeInHierarchy)
-                {
-                    behaviour.Send("OnDisable");
-                }
-                component.gameObject._components.Remove(component);
-            }
             obj._destroyed = true;
         }
 
