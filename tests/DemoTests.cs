@@ -19,11 +19,6 @@ namespace Tests
             return part.transform;
         }
 
-        private static void AssertNear(Vector3 expected, Vector3 actual)
-        {
-            Assert.Equal(0, Vector3.Distance(expected, actual), 3);
-        }
-
         [Fact]
         public void StatuePartsSpreadFromTheCentreAndFaceOutward()
         {

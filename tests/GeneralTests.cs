@@ -34,7 +34,7 @@ namespace Tests
             // Speed 2 shaped by the phases 0.75, 0.5, 0.25 and 1 of the second.
             Run(1);
 
-            Assert.Equal(0, Vector3.Distance(new Vector3(1.25f, 0, 0), mover.transform.localPosition), 3);
+            AssertNear(new Vector3(1.25f, 0, 0), mover.transform.localPosition);
         }
 
         [Fact]

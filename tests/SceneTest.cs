@@ -37,6 +37,11 @@ namespace Tests
             return gameObject;
         }
 
+        protected static void AssertNear(Vector3 expected, Vector3 actual)
+        {
+            Assert.Equal(0, Vector3.Distance(expected, actual), 3);
+        }
+
         protected static void Run(float seconds, float step = 0.25f)
         {
             for (int i = 0; i < MathF.Round(seconds / step); i++)
