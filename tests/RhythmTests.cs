@@ -37,10 +37,13 @@ namespace Tests
         /// <summary>
         /// The post effects' volume and its manager, reading the given audio source and rhythm data.
         /// </summary>
-        private static VolumeProfile Effects(AudioSource source, RhythmData data)
+        private static VolumeProfile Effects(AudioSource source, RhythmData data, bool exposure = true)
         {
             var profile = ScriptableObject.CreateInstance<VolumeProfile>();
-            profile.Add<Exposure>().active = false;
+            if (exposure)
+            {
+                profile.Add<Exposure>().active = false;
+            }
             profile.Add<ChromaticAberration>().active = false;
             profile.Add<Bloom>().active = false;
             profile.Add<DirectionalGlitch>().active = false;
@@ -144,6 +147,23 @@ namespace Tests
             Run(2.2f, 0.05f);
             Assert.True(exposure.active);
             Assert.False(aberration.active);
+        }
+
+        [Fact]
+        public void BloomStaysOnWhileEitherOfItsEventsRunsAndAMissingExposureStopsNoOtherEffect()
+        {
+            var bloom = Get<Bloom>(Effects(new GameObject("audio").AddComponent<AudioSource>(), null, exposure: false));
+            Event<ExposureModifierEvent>(SceneModifierEventTrigger.OnAudioBeat).OnEventTriggered(SceneModifierEventTrigger.OnAudioBeat);
+            Event<BloomIntensityModifierEvent>(SceneModifierEventTrigger.OnAudioBeat).OnEventTriggered(SceneModifierEventTrigger.OnAudioBeat);
+            Run(0.1f, 0.05f);
+            Event<BloomScatterModifierEvent>(SceneModifierEventTrigger.OnAudioBeat).OnEventTriggered(SceneModifierEventTrigger.OnAudioBeat);
+
+            // The intensity curve has ended, the scatter curve runs until 0.3 s.
+            Run(0.15f, 0.05f);
+            Assert.True(bloom.active);
+            Assert.Equal(7.5f, bloom.scatter.value, 2);
+            Run(0.1f, 0.05f);
+            Assert.False(bloom.active);
         }
 
         [Fact]

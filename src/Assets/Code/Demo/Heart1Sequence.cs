@@ -23,6 +23,7 @@ namespace Assets.Code.Demo
         private void OnEnable()
         {
             _sequenceStartTime = Time.time;
+            _vfx.SetFloat("TurbulenceIntensity", 0);
         }
 
         void Update()

@@ -63,8 +63,8 @@ namespace Assets.Code.EffectSynch
         {
             _modifierProcessors.Add(SceneModifierType.ChangeExposure, new ExposureSceneModifierProcessor(_volume));
             _modifierProcessors.Add(SceneModifierType.ChangeChromaticAberrationStrength, new ChromaticAberrationSceneModifierProcessor(_volume));
-            _modifierProcessors.Add(SceneModifierType.ChangeBloomIntensity, new BloomIntensitySceneModifierProcessor(_volume));
-            _modifierProcessors.Add(SceneModifierType.ChangeBloomScatter, new BloomScatterSceneModifierProcessor(_volume));
+            _modifierProcessors.Add(SceneModifierType.ChangeBloomIntensity, new BloomIntensitySceneModifierProcessor(_volume, _modifierProcessors));
+            _modifierProcessors.Add(SceneModifierType.ChangeBloomScatter, new BloomScatterSceneModifierProcessor(_volume, _modifierProcessors));
             _modifierProcessors.Add(SceneModifierType.DirectionalGlitchIntensity, new DirectionalGlitchIntensitySceneModifierProcessor(_volume));
         }
 
@@ -215,12 +215,18 @@ namespace Assets.Code.EffectSynch
 
         public override void OnActivate()
         {
-            _exposure.active = true;
+            if (_exposure != null)
+            {
+                _exposure.active = true;
+            }
         }
 
         public override void OnDeactivate()
         {
-            _exposure.active = false;
+            if (_exposure != null)
+            {
+                _exposure.active = false;
+            }
         }
     }
 
@@ -243,24 +249,32 @@ namespace Assets.Code.EffectSynch
 
         public override void OnActivate()
         {
-            _chromaticAberration.active = true;
+            if (_chromaticAberration != null)
+            {
+                _chromaticAberration.active = true;
+            }
         }
 
         public override void OnDeactivate()
         {
-            _chromaticAberration.active = false;
+            if (_chromaticAberration != null)
+            {
+                _chromaticAberration.active = false;
+            }
         }
     }
 
     class BloomIntensitySceneModifierProcessor : CurveValueSceneModifierProcessor
     {
         private Bloom _bloom;
+        private Dictionary<SceneModifierType, SceneModifierProcessor> _processors;
 
-        public BloomIntensitySceneModifierProcessor(Volume volume)
+        public BloomIntensitySceneModifierProcessor(Volume volume, Dictionary<SceneModifierType, SceneModifierProcessor> processors)
         {
             // The intensity and scatter processors both toggle the active flag of the same Bloom
-            // component.
+            // component, so each leaves it on while the other still runs.
             volume.sharedProfile.TryGet(out _bloom);
+            _processors = processors;
         }
 
         public override void Process()
@@ -273,22 +287,30 @@ namespace Assets.Code.EffectSynch
 
         public override void OnActivate()
         {
-            _bloom.active = true;
+            if (_bloom != null)
+            {
+                _bloom.active = true;
+            }
         }
 
         public override void OnDeactivate()
         {
-            _bloom.active = false;
+            if (_bloom != null && !_processors[SceneModifierType.ChangeBloomScatter].ShouldProcess())
+            {
+                _bloom.active = false;
+            }
         }
     }
 
     class BloomScatterSceneModifierProcessor : CurveValueSceneModifierProcessor
     {
         private Bloom _bloom;
+        private Dictionary<SceneModifierType, SceneModifierProcessor> _processors;
 
-        public BloomScatterSceneModifierProcessor(Volume volume)
+        public BloomScatterSceneModifierProcessor(Volume volume, Dictionary<SceneModifierType, SceneModifierProcessor> processors)
         {
             volume.sharedProfile.TryGet(out _bloom);
+            _processors = processors;
         }
 
         public override void Process()
@@ -301,12 +323,18 @@ namespace Assets.Code.EffectSynch
 
         public override void OnActivate()
         {
-            _bloom.active = true;
+            if (_bloom != null)
+            {
+                _bloom.active = true;
+            }
         }
 
         public override void OnDeactivate()
         {
-            _bloom.active = false;
+            if (_bloom != null && !_processors[SceneModifierType.ChangeBloomIntensity].ShouldProcess())
+            {
+                _bloom.active = false;
+            }
         }
     }
 
@@ -329,12 +357,18 @@ namespace Assets.Code.EffectSynch
 
         public override void OnActivate()
         {
-            _glitch.active = true;
+            if (_glitch != null)
+            {
+                _glitch.active = true;
+            }
         }
 
         public override void OnDeactivate()
         {
-            _glitch.active = false;
+            if (_glitch != null)
+            {
+                _glitch.active = false;
+            }
         }
     }
 }
