@@ -79,7 +79,7 @@ StandInEngine.AddComponent<LaLaLandSequence>(lalaland, ("_finalLightGO", finalLi
 
 var dispatched = "none";
 var bufferVfx = Inactive("buffer").AddComponent<VisualEffect>();
-StandInEngine.AddComponent<SimpleBufferRenderr>(bufferVfx.gameObject, ("m_targetVfx", bufferVfx),
+StandInEngine.AddComponent<SimpleBufferRenderer>(bufferVfx.gameObject, ("m_targetVfx", bufferVfx),
     ("m_computeShader", new ComputeShader((x, y, z) => dispatched = $"{x} x {y} x {z} groups")));
 
 var music = Inactive("music");

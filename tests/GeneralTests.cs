@@ -43,10 +43,10 @@ namespace Tests
             var dispatched = (x: 0, y: 0, z: 0);
             var renderer = Inactive("buffer");
             var vfx = renderer.AddComponent<VisualEffect>();
-            var simple = StandInEngine.AddComponent<SimpleBufferRenderr>(renderer, ("m_resolution", new Vector2Int(64, 36)),
+            var simple = StandInEngine.AddComponent<SimpleBufferRenderer>(renderer, ("m_resolution", new Vector2Int(64, 36)),
                 ("m_computeShader", new ComputeShader((x, y, z) => dispatched = (x, y, z))), ("m_targetVfx", vfx));
             renderer.SetActive(true);
-            var buffer = (GraphicsBuffer)typeof(SimpleBufferRenderr).GetField("m_buffer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(simple);
+            var buffer = (GraphicsBuffer)typeof(SimpleBufferRenderer).GetField("m_buffer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(simple);
 
             Run(0.25f);
 
@@ -62,7 +62,7 @@ namespace Tests
         {
             var renderer = Inactive("buffer");
             var vfx = renderer.AddComponent<VisualEffect>();
-            StandInEngine.AddComponent<SimpleBufferRenderr>(renderer, ("m_targetVfx", vfx));
+            StandInEngine.AddComponent<SimpleBufferRenderer>(renderer, ("m_targetVfx", vfx));
             renderer.SetActive(true);
 
             Run(0.25f);

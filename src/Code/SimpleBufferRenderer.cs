@@ -3,7 +3,7 @@ using UnityEngine.VFX;
 
 namespace Code
 {
-    public class SimpleBufferRenderr : MonoBehaviour
+    public class SimpleBufferRenderer : MonoBehaviour
     {
         private static readonly int m_resultId = Shader.PropertyToID("Result");
         private static readonly int m_resolutionId = Shader.PropertyToID("Resolution");
