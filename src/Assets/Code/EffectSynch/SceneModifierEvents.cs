@@ -179,7 +179,7 @@ namespace Assets.Code.EffectSynch
 
         protected override float GetComparisonValue()
         {
-            Track<RhythmTool.Chroma> chromaTrack = SceneModifierManager.Instance.GetRhytmData().GetTrack<RhythmTool.Chroma>();
+            Track<RhythmTool.Chroma> chromaTrack = SceneModifierManager.Instance.GetRhythmData().GetTrack<RhythmTool.Chroma>();
 
             if (_chromaValues == null) _chromaValues = new List<Chroma>(); 
 
@@ -213,7 +213,7 @@ namespace Assets.Code.EffectSynch
 
         protected override float GetComparisonValue()
         {
-            Track<RhythmTool.Onset> onsetTrack = SceneModifierManager.Instance.GetRhytmData().GetTrack<RhythmTool.Onset>();
+            Track<RhythmTool.Onset> onsetTrack = SceneModifierManager.Instance.GetRhythmData().GetTrack<RhythmTool.Onset>();
 
             if (_onsetValues == null) _onsetValues = new List<Onset>();
 
@@ -245,7 +245,7 @@ namespace Assets.Code.EffectSynch
 
         protected override float GetComparisonValue()
         {
-            Track<Value> volume = SceneModifierManager.Instance.GetRhytmData().GetTrack<Value>(feature: "Volume");
+            Track<Value> volume = SceneModifierManager.Instance.GetRhythmData().GetTrack<Value>(feature: "Volume");
 
             if (_volumeValues == null) _volumeValues = new List<Value>();
 

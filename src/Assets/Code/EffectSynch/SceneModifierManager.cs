@@ -33,7 +33,7 @@ namespace Assets.Code.EffectSynch
             }
         }
 
-        internal RhythmData GetRhytmData()
+        internal RhythmData GetRhythmData()
         {
             if (_rhytmData == null) 
             {
